@@ -10,6 +10,11 @@ using Garledor;
 using Garledor.Dependencies;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
+using Syrenex.Helpers;
+using Syrenex.Models;
+using Syrenex.Pages;
+using Syrenex.Services;
+using Location = BindableMapTest.Models.Tools.Location;
 
 namespace Syrenex
 {
@@ -125,7 +130,7 @@ namespace Syrenex
 
 			// The phone number must already be in Application properties. RequestCab stores it or
 			// sends the rider to verification before request mode can open.
-			var response = await RestService<SyrenexService,Cab>.Instance.CreateTrip ((string)Application.Current.Properties[Settings.PhoneKey], addressEntry.Text);
+			var response = await RESTService<SyrenexService,Cab>.Instance.CreateTrip ((string)Application.Current.Properties[Settings.PhoneKey], addressEntry.Text);
 
 			// A null response means no usable reply, so a generic retry message is shown.
 			// Otherwise the server's Error text is shown.
@@ -169,7 +174,7 @@ namespace Syrenex
 			// This replaces currentTrip with whatever the server returns, including null. The Id
 			// used by CallDriver and CancelCab then comes from this response rather than from the
 			// one built in SelectAddress.
-			currentTrip = await RestService<SyrenexService,Cab>.Instance.GetTrip (id);
+			currentTrip = await RESTService<SyrenexService,Cab>.Instance.GetTrip (id);
 
 			// The driver widgets stay hidden from WaitingModeAppear until this branch runs. They
 			// are filled from currentTrip.Cab only when the trip is assigned.
@@ -200,7 +205,7 @@ namespace Syrenex
 			var button = (Button)sender;
 
 			button.IsEnabled = false;
-			bool response = await RestService<SyrenexService,Cab>.Instance.CallDriver (currentTrip.Id);
+			bool response = await RESTService<SyrenexService,Cab>.Instance.CallDriver (currentTrip.Id);
 
 			string message = (response)?  "El conductor se comunicará con ud en breve": "Por favor intente nuevamente en unos minutos";
 			await DisplayAlert ("Syrenex", message, "Aceptar");
@@ -213,7 +218,7 @@ namespace Syrenex
 			var button = (Button)sender;
 			button.IsEnabled = false;
 
-			var response = await RestService<SyrenexService,Cab>.Instance.CancelTrip (currentTrip.Id);
+			var response = await RESTService<SyrenexService,Cab>.Instance.CancelTrip (currentTrip.Id);
 
 			// On failure the waiting panel stays as it is and the button becomes usable again.
 			// Only a successful cancel returns to view mode.
@@ -403,7 +408,7 @@ namespace Syrenex
 			location.TryGetValue ("Latitude", out latitude);
 			location.TryGetValue ("Longitude", out longitude);
 
-			var places = await RestService<GoogleMapsService, object>.Instance.GetNearbyPlaces (latitude, longitude);
+			var places = await RESTService<GoogleMapsService, object>.Instance.GetNearbyPlaces (latitude, longitude);
 
 			// LoadAddres runs with ConfigureAwait(false), so the Entry is updated on the main
 			// thread. The first nearby place wins; with no places the placeholder stays.
@@ -506,7 +511,7 @@ namespace Syrenex
 
 		async Task LoadCabs() {
 
-			var cabs = await RestService<SyrenexService,Cab>.Instance.ReadAll ();
+			var cabs = await RESTService<SyrenexService,Cab>.Instance.ReadAll ();
 
 			// The pin update and recentring are marshalled to the main thread because the awaiting
 			// code may resume off it.

@@ -45,6 +45,8 @@ namespace Syrenex
             InitializeComponents();
         }
 
+        public RatingPage(System.Collections.Generic.Dictionary<string, object> data) : this(Newtonsoft.Json.Linq.JObject.FromObject(data).ToObject<Trip>()) { }
+
         private void InitializeComponents()
         {
             RelativeLayout relativeContainer = new RelativeLayout();

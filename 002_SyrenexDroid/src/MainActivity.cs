@@ -5,7 +5,6 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Runtime;
 using Android.Views;
-using Android.Widget;
 using Android.OS;
 using Android.Locations;
 

@@ -6,7 +6,6 @@ using Android.OS;
 using Syrenex.Helpers;
 using Syrenex.Models;
 using Syrenex.Pages;
-using Syrenex.ViewModels;
 using Newtonsoft.Json;
 using Parse;
 using System;

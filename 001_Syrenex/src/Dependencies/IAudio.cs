@@ -1,0 +1,7 @@
+namespace Syrenex.Dependencies
+{
+    public interface IAudio
+    {
+        void PlayMp3File(string fileName);
+    }
+}

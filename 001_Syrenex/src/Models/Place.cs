@@ -1,0 +1,7 @@
+namespace Syrenex.Models
+{
+    public class Place
+    {
+        public string FormattedAddress { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Syrenex.Models
+{
+    public class User
+    {
+        public string Company { get; set; }
+
+        public string Cab { get; set; }
+    }
+}
