@@ -154,12 +154,14 @@ namespace Syrenex
 
 		void PollTimer (string id)
 		{
-			// Runs every 5 seconds on the UI timer. Returning false stops it, which happens only
-			// once a polled trip reports Assigned. If GetTrip returns null, currentTrip becomes
-			// null and polling goes on. Each tick starts PollTrip without awaiting it.
+			// Runs every 5 seconds on the UI timer. Returning false stops it, once a polled trip
+			// reports Assigned or once the waiting panel it polls for has been replaced (cancel,
+			// trip end). If GetTrip returns null, polling goes on. Each tick starts PollTrip
+			// without awaiting it.
+			var panel = modeLayout;
 			Device.StartTimer (TimeSpan.FromSeconds (5), () => {
 
-				if (currentTrip != null && currentTrip.Assigned) {
+				if (modeLayout != panel || (currentTrip != null && currentTrip.Assigned)) {
 					return false;
 				}
 
@@ -171,10 +173,10 @@ namespace Syrenex
 
 		async Task PollTrip (string id)
 		{
-			// This replaces currentTrip with whatever the server returns, including null. The Id
-			// used by CallDriver and CancelCab then comes from this response rather than from the
-			// one built in SelectAddress.
-			currentTrip = await RESTService<SyrenexService,Cab>.Instance.GetTrip (id);
+			// This replaces currentTrip with whatever the server returns; with no reply the trip
+			// built in SelectAddress stays. The Id used by CallDriver and CancelCab then comes
+			// from this response rather than from the one built in SelectAddress.
+			currentTrip = await RESTService<SyrenexService,Cab>.Instance.GetTrip (id) ?? currentTrip;
 
 			// The driver widgets stay hidden from WaitingModeAppear until this branch runs. They
 			// are filled from currentTrip.Cab only when the trip is assigned.

@@ -31,8 +31,8 @@ namespace Syrenex.Tests
             phone.Server.Trips[0].Status = "assigned";
             phone.Server.Trips[0].Cab = "27";
             phone.Tap("<Accept>");
+            phone.Answer("Okay", "alert: Trip Information: Another cab has already accepted this trip.");
             phone.Until(() => phone.Page is StandByPage);
-            Assert.Contains("alert: Trip Information: Another cab has already accepted this trip.", phone.Screen);
         }
 
         [Fact]

@@ -65,13 +65,14 @@ namespace Syrenex.Helpers
 
             if (response != null)
             {
+                this.ServerConnetionErrorsCounter = 0; //Reseting counter if no errors on search
                 NewTripHandler(response);
             }
             else
             {
                 this.ServerConnetionErrorsCounter++;
-                // The counter never resets on success, so from the fourth failure onward every
-                // further failure sends the warning again.
+                // From the fourth failure in a row onward every further failure sends the warning
+                // again.
                 if (this.ServerConnetionErrorsCounter >= 4)
                 {
                     MessagingCenter.Send(this, Generals.SearchTripResult, new Dictionary<string, object> { { "message", "ServerConnectionWarning" }, { "response", response } });

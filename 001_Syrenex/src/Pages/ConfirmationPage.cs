@@ -130,13 +130,13 @@ namespace Syrenex.Pages
             switch (Device.OS)
             {
                 case TargetPlatform.iOS:
-                    // The pickup address is put into the query string unescaped, so the daddr
-                    // value is the raw pickup text.
-                    Device.OpenUri(new Uri(string.Format("http://maps.apple.com/?daddr={0}", CurrentTrip.pickup)));
+                    // The pickup address is escaped, so a '#', '&' or '?' in it stays in the daddr
+                    // value.
+                    Device.OpenUri(new Uri(string.Format("http://maps.apple.com/?daddr={0}", Uri.EscapeDataString(CurrentTrip.pickup ?? string.Empty))));
                     break;
 
                 case TargetPlatform.Android:
-                    Device.OpenUri(new Uri(string.Format("http://maps.google.com/maps?daddr={0}", CurrentTrip.pickup)));
+                    Device.OpenUri(new Uri(string.Format("http://maps.google.com/maps?daddr={0}", Uri.EscapeDataString(CurrentTrip.pickup ?? string.Empty))));
                     break;
             }
         }
@@ -180,9 +180,8 @@ namespace Syrenex.Pages
                 }
                 else
                 {
-                    // DisplayAlert is not awaited, so the main page is replaced right after the
-                    // alert is raised.
-                    DisplayAlert(AppResources.TripTakenWarningTitle,AppResources.TripTakenWarningMessage,AppResources.OK);
+                    // The main page is replaced once the driver has closed the alert.
+                    await DisplayAlert(AppResources.TripTakenWarningTitle,AppResources.TripTakenWarningMessage,AppResources.OK);
                     Application.Current.MainPage = Generals.CreateNavPage(new StandByPage());
                 }
             }
