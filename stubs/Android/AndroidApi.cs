@@ -1,4 +1,4 @@
-// Stand-in for the Android API members that 002_SyrenexDroid calls. Each works on the system of
+// Stand-in for the Android API members that Syrenex.Droid calls. Each works on the system of
 // Host.cs: activities start through it, notifications, sounds and window flags go to the device's
 // log, and the location, phone and cache come from the device.
 using System;
