@@ -35,7 +35,7 @@ namespace Syrenex.Droid {
 			ParsePush.ParsePushNotificationReceived += ProcessNotification;
 		}
 
-		void ProcessNotification (object IntentSender, ParsePushNotificationEventArgs args) {
+		void ProcessNotification (object sender, ParsePushNotificationEventArgs args) {
 			var keys = new Dictionary<string, object>(args.Payload);
 			// The payload is copied and sent through JSON so its keys map onto the Response model.
 			string payload = JsonConvert.SerializeObject(keys);

@@ -48,13 +48,13 @@ namespace Syrenex.Helpers
         /// </summary>
         public async Task<double[]> CurrentLocation()
         {
-            IGeneralServices IGeneral = DependencyService.Get<IGeneralServices>();
+            IGeneralServices generalServices = DependencyService.Get<IGeneralServices>();
 
             double[] position = new double[2];
 
             try
             {
-                var locations = await IGeneral.GetUserLocation();
+                var locations = await generalServices.GetUserLocation();
                 
                 // Keys are matched by substring, so any key containing "Latitude" counts; when
                 // none matches, FirstOrDefault yields a default pair and the value is 0.
@@ -80,9 +80,9 @@ namespace Syrenex.Helpers
         {
             try
             {
-                IGeneralServices IGeneral = DependencyService.Get<IGeneralServices>();
+                IGeneralServices generalServices = DependencyService.Get<IGeneralServices>();
 
-                return IGeneral.GetDeviceId();
+                return generalServices.GetDeviceId();
             }
             catch (Exception)
             {
@@ -119,10 +119,10 @@ namespace Syrenex.Helpers
                 Settings.Cab = user.Cab;
 
                 // send deviceID to server
-                IGeneralServices IGeneral = DependencyService.Get<IGeneralServices>();
+                IGeneralServices generalServices = DependencyService.Get<IGeneralServices>();
                 // Registration only runs after a successful login and after the cab is stored, so
                 // a failure here throws to the caller even though the session is already saved.
-                await IGeneral.IdentifyInstalltion(resultMessage.push_id);
+                await generalServices.IdentifyInstalltion(resultMessage.push_id);
                 
                 return true;
             }

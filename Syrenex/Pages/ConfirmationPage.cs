@@ -94,8 +94,8 @@ namespace Syrenex.Pages
             {
                 // CurrentLocation is expected to return latitude at index 0 and longitude at index
                 // 1.
-                Generals location = new Generals();
-                var pointlatlng = await location.CurrentLocation(); //Get Current Location
+                Generals generals = new Generals();
+                var pointlatlng = await generals.CurrentLocation(); //Get Current Location
                 map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(pointlatlng[0], pointlatlng[1]), Distance.FromMiles(0.3)));
             }
 

@@ -56,7 +56,6 @@ namespace Syrenex.Pages
 
 			await Generals.AnimateButton((Xamarin.Forms.Button)sender);
 
-			Generals g = new Generals();
 			// The pin entered is sent as the cab code with an empty company; if nothing was typed,
 			// Text may be null and is passed on unchanged.
 			Models.User u = new Models.User() { Cab = PinEntry.Text, Company = string.Empty};

@@ -158,12 +158,12 @@ namespace Syrenex.Pages
 
 			var mainLayout = new RelativeLayout();
 
-			var logo = new BoxView()
+			var background = new BoxView()
 			                  {
 				BackgroundColor = Syrenex.Helpers.Generals.Palette.SyrenexStandByBackground
 			};
 
-			mainLayout.Children.Add(logo,
+			mainLayout.Children.Add(background,
 			                        Constraint.Constant(0),
 			                        Constraint.Constant(0),
 			                        Constraint.RelativeToParent((parent) =>
@@ -195,14 +195,13 @@ namespace Syrenex.Pages
 				return parent.Width - 40;
 			}), Constraint.Constant(30));
 
-			// Despite its name, this toolbar item logs the driver out.
-			ToolbarItem ResetGPS = new ToolbarItem()
+			ToolbarItem logoutItem = new ToolbarItem()
 			{
 				Text = AppResources.Logout
 			};
 
-			ResetGPS.Clicked += LogoutButton_Clicked;
-			ToolbarItems.Add(ResetGPS);
+			logoutItem.Clicked += LogoutButton_Clicked;
+			ToolbarItems.Add(logoutItem);
 
 			TitleAlertLabel = new Label()
 			{
